@@ -15,8 +15,8 @@ public class ElmevoLoadingManager : MonoBehaviour
     // Use this for initialization
     void Start()
     {
-        // This screen must run while ElmevoDialogScene is loaded, because after 9 seconds it
-        // unloads that scene.
+        // After 9 seconds this screen unloads its own scene, ElmevoLoadingScene, so the overlay
+        // goes away even when no score answer arrives.
         StartCoroutine(ExecuteAfterTime(9));
     }
 
@@ -33,6 +33,6 @@ public class ElmevoLoadingManager : MonoBehaviour
     IEnumerator ExecuteAfterTime(float time)
     {
         yield return new WaitForSeconds(time);
-        SceneManager.UnloadScene("ElmevoDialogScene");
+        SceneManager.UnloadScene("ElmevoLoadingScene");
     }
 }
