@@ -117,6 +117,7 @@ namespace UnityEngine
 			loadedScenes.Add(dontDestroyScene);
 			loadQueue.Clear(); coroutines.Clear(); invokes.Clear();
 			PlayerPrefs.prefs.Clear();
+			GUI.lastLabel = null;
 			Time.time = Time.realtimeSinceStartup = 0; Time.frameCount = 0; Time.timeScale = 1;
 		}
 	}

@@ -176,7 +176,7 @@ namespace UnityEngine
 	public static class GUI
 	{
 		public static GUISkin skin = new GUISkin();
-		static string lastLabel;
+		internal static string lastLabel;
 		public static void Label(Rect position, string text) { if (text != lastLabel) Console.WriteLine("[gui] " + text); lastLabel = text; }
 		public static bool Button(Rect position, string text) { Label(position, text); return false; }
 	}
