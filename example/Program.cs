@@ -28,7 +28,9 @@ public static class Commands
 			case "click":
 				Button button = Find(arg)?.GetComponent<Button>();
 				if (button == null) { Console.WriteLine("no button " + arg); return; }
-				button.onClick.Invoke();
+				// As the event system does, an exception in a listener is logged and the frames go on.
+				try { button.onClick.Invoke(); }
+				catch (Exception e) { Debug.LogException(e); }
 				break;
 			case "tap": Input.HostTap(); break;
 			case "key": Input.HostKeyUp(arg); break;

@@ -39,5 +39,6 @@ public abstract class EngineTest : IDisposable
 	protected static void Run(params string[] lines) { foreach (string line in lines) Commands.Run(line); }
 	protected static GameObject Find(string name) { return Commands.Find(name); }
 	protected static string Text(string name) { return Find(name).GetComponent<Text>().text; }
+	protected static void UseSampleAccount() { Environment.SetEnvironmentVariable("FB_ACCOUNT", Path.Combine(AppContext.BaseDirectory, "sample-account.json")); }
 	protected static bool Loaded(string scene) { return EngineHost.loadedScenes.Exists(s => s.name == scene); }
 }

@@ -151,7 +151,7 @@ public class JobTests : EngineTest
 	[Fact]
 	public void SignInOpensTheLeaderboardUnderTheLoadingOverlayThatGoesAfterNineSecondsWithNoScoreAnswer()
 	{
-		System.Environment.SetEnvironmentVariable("FB_ACCOUNT", System.IO.Path.Combine(System.AppContext.BaseDirectory, "sample-account.json"));
+		UseSampleAccount();
 		Run("load FacebookTransition", "click btnFBLogin1", "wait 0.5");
 		Assert.True(Loaded("FaceBookLedBoard"));
 		Assert.Equal("Loading score...", Text("textLoading"));
@@ -167,7 +167,7 @@ public class JobTests : EngineTest
 	[Fact]
 	public void ExistingSessionGoesStraightToTheLeaderboard()
 	{
-		System.Environment.SetEnvironmentVariable("FB_ACCOUNT", System.IO.Path.Combine(System.AppContext.BaseDirectory, "sample-account.json"));
+		UseSampleAccount();
 		FB.LogInWithReadPermissions(null, result => { });
 		Run("offline", "load FacebookTransition", "wait 0.1");
 		Assert.True(Loaded("FaceBookLedBoard"));
@@ -190,7 +190,7 @@ public class JobTests : EngineTest
 	[Fact]
 	public void FacebookScoresArePostedAndListed()
 	{
-		System.Environment.SetEnvironmentVariable("FB_ACCOUNT", System.IO.Path.Combine(System.AppContext.BaseDirectory, "sample-account.json"));
+		UseSampleAccount();
 		FB.LogInWithReadPermissions(null, result => { });
 		Run("offline", "load FaceBookLedBoard");
 		ElmevoFacebookLedBoard board = Find("FacebookLedBoard").GetComponent<ElmevoFacebookLedBoard>();

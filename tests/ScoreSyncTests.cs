@@ -23,7 +23,7 @@ public class ScoreServerFixture : IDisposable
 		url = "http://127.0.0.1:" + ScoreSyncTests.FreePort();
 		process = Process.Start(new ProcessStartInfo("dotnet", "ScoreServer.dll --urls " + url + " --seed sample-seed.json --Logging:LogLevel:Default=Warning")
 			{ WorkingDirectory = AppContext.BaseDirectory, RedirectStandardOutput = true });
-		for (int i = 0; i < 100; i++)
+		for (int i = 0; i < 300; i++)
 		{
 			try { Get("all_score_of/0"); return; }
 			catch (AggregateException) { Thread.Sleep(100); }
@@ -47,7 +47,7 @@ public class ScoreSyncTests : EngineTest, IClassFixture<ScoreServerFixture>
 	{
 		this.server = server;
 		Environment.SetEnvironmentVariable("http_proxy", server.url);
-		Environment.SetEnvironmentVariable("FB_ACCOUNT", Path.Combine(AppContext.BaseDirectory, "sample-account.json"));
+		UseSampleAccount();
 	}
 
 	internal static int FreePort()

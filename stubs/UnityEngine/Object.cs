@@ -81,7 +81,6 @@ namespace UnityEngine
 
 		public T GetComponent<T>() where T : class { return GetComponent(typeof(T)) as T; }
 		public Component GetComponent(Type type) { return components.Find(c => type.IsInstanceOfType(c) && !c.destroyed); }
-		public T[] GetComponents<T>() where T : class { return components.FindAll(c => c is T && !c.destroyed).ConvertAll(c => c as T).ToArray(); }
 
 		// Copies this object with its children and components; references stay as they are.
 		internal GameObject Copy(Transform parent, Scene scene)

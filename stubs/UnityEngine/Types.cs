@@ -24,7 +24,7 @@ namespace UnityEngine
 		public Vector3(float x, float y, float z) { this.x = x; this.y = y; this.z = z; }
 	}
 
-	public struct Quaternion { public float x, y, z, w; }
+	public struct Quaternion { }
 
 	public struct Rect
 	{
