@@ -18,7 +18,6 @@ namespace Facebook.Unity
 	{
 		string Error { get; }
 		string RawResult { get; }
-		bool Cancelled { get; }
 	}
 
 	public interface ILoginResult : IResult { }
@@ -32,7 +31,6 @@ namespace Facebook.Unity
 	{
 		public string Error { get; set; }
 		public string RawResult { get; set; }
-		public bool Cancelled { get; set; }
 		public Texture2D Texture { get; set; }
 	}
 
@@ -51,7 +49,7 @@ namespace Facebook.Unity
 				IsLoggedIn = true;
 			}
 			catch (Exception e) when (e is IOException || e is UnauthorizedAccessException || e is ArgumentException || e is JsonException) { }
-			callback(new Result { Cancelled = !IsLoggedIn, RawResult = IsLoggedIn ? "{}" : null });
+			callback(new Result { RawResult = IsLoggedIn ? "{}" : null, Error = IsLoggedIn ? null : "Login cancelled" });
 		}
 
 		public static void LogOut() { IsLoggedIn = false; keptScore = null; }

@@ -63,7 +63,6 @@ namespace UnityEngine
 			ownScene?.roots.Add(this);
 		}
 
-		public Scene scene { get { return transform.parent ? transform.parent.gameObject.scene : ownScene; } }
 		public bool activeSelf { get { return active; } }
 		public bool activeInHierarchy { get { return active && (!transform.parent || transform.parent.gameObject.activeInHierarchy); } }
 		public void SetActive(bool value) { active = value; }
@@ -128,7 +127,6 @@ namespace UnityEngine
 	{
 		public GameObject gameObject { get; internal set; }
 		public Transform transform { get { return gameObject.transform; } }
-		public string tag { get { return gameObject.tag; } }
 		public T GetComponent<T>() where T : class { return gameObject.GetComponent<T>(); }
 		internal Component Clone() { Component c = (Component)MemberwiseClone(); c.destroyed = c.pendingDestroy = false; return c; }
 	}
