@@ -239,9 +239,8 @@ public class ElmevoFacebookLedBoard : MonoBehaviour {
         // another endless coroutine on the same button.
         if(all_ranking.Count <= 2) { StartCoroutine(BlinkTheButton(btnInviteFriends, 1.0f ,0.5f)); }
         for (int i = 0; i < all_ranking.Count ; i ++) {
-            // Overwritten on every pass, so after the loop it holds the row count, not the
-            // player's own rank.
-            textPlayerRank.text = (i+1) + string.Empty ;
+            // Set on the player's own row only, so it holds the player's rank.
+            if(all_ranking[i].user_fb_id == DataPreferance.instance.getUserFbIdAndName().Split('/')[0]) { textPlayerRank.text = (i+1) + string.Empty ; }
             if(all_ranking.Count < 2) {
                 textPromo.GetComponent<Text>().text = "No friends are playing yet :( \nLets invite them!" ;
             } else if(all_ranking.Count == 2) {
@@ -299,7 +298,7 @@ public class ElmevoFacebookLedBoard : MonoBehaviour {
             for (int i =0; i < data.Count; i++) {
                 var entries = data[i] as Dictionary<string, object>;
                 var user = entries["user"] as Dictionary<string, object>;
-                textPlayerRank.text = (i+1) + string.Empty ;
+                if((string)user["id"] == DataPreferance.instance.getUserFbIdAndName().Split('/')[0]) { textPlayerRank.text = (i+1) + string.Empty ; }
                 if(data.Count < 2) {
                     textPromo.GetComponent<Text>().text = "No friends are playing yet :( \nLets invite them!" ;
                 } else if(data.Count == 2) {

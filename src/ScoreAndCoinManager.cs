@@ -56,7 +56,7 @@ public class ScoreAndCoinManager : MonoBehaviour {
 		if(tempBestScore>orginalBestScore){
 			ScoreServerManager.instance.setMyBestScoreOfLevel(tempBestScore , DataPreferance.currentLevelNumber);
 			ScoreServerManager.instance.setMyBestScoreOfLevelToAllOthers(tempBestScore , DataPreferance.currentLevelNumber);
-			StartCoroutine(ScoreServerManager.instance.uploadScoreToMyServer(null));
+			ScoreServerManager.instance.StartCoroutine(ScoreServerManager.instance.uploadScoreToMyServer(delegate(int status) {}));
 		}
 	}
 }

@@ -149,10 +149,10 @@ public class ScoreServerManager : MonoBehaviour
 			Debug.Log ("WWW Error: " + fromWeb.error);   
 		
 		// The body is parsed even after a WWW error. A missing or non-object body leaves dict
-		// null, and the next line then throws.
+		// null, which counts as no rows, so the cache is kept and the callback still runs.
 		var dict = Json.Deserialize (fromWeb.text) as Dictionary<string, object>;
 		
-		var datas = (List<object>)dict ["game_score"];
+		var datas = dict == null ? new List<object> () : (List<object>)dict ["game_score"];
 		if (datas.Count > 0) {
 			var playerObject = new List<PlayerData> ();
 			for (int i = 0; i < datas.Count; i++) {

@@ -149,11 +149,15 @@ public class JobTests : EngineTest
 	}
 
 	[Fact]
-	public void SignInOpensTheLeaderboardUnderTheLoadingOverlayThatGoesAfterNineSecondsWithNoScoreAnswer()
+	public void SignInOpensTheLeaderboardAtOnceWhenTheScoreServerFailsAndTheLoadingOverlayGoesAfterNineSeconds()
 	{
 		UseSampleAccount();
 		Run("load FacebookTransition", "click btnFBLogin1", "wait 0.5");
 		Assert.True(Loaded("FaceBookLedBoard"));
+		Assert.False(Loaded("ElmevoLoadingScene"));
+		Assert.Equal("LEVEL-1", Text("textLevelName"));
+		SceneManager.LoadScene("ElmevoLoadingScene", LoadSceneMode.Additive);
+		Run("wait 0.5");
 		Assert.Equal("Loading score...", Text("textLoading"));
 		Assert.Equal("Internet might required", Text("textInfo"));
 		Assert.Equal(Mathf.PingPong(Time.time, 1), Find("textLoading").GetComponent<Text>().color.a);

@@ -97,19 +97,21 @@ public class ScoreSyncTests : EngineTest, IClassFixture<ScoreServerFixture>
 	[Fact]
 	public void SignInSyncsThenListsPagesAndOfflineShowsTheCache()
 	{
+		ScoreServerManager.instance.setMyBestScoreOfLevel(20, 1);
 		Run("load FacebookTransition", "click btnFBLogin1", "wait 2");
 		Assert.Equal("LEVEL-1", Text("textLevelName"));
-		Assert.Equal(new[] { "Bob 40", "Carol 15", "Alice 0" }, Rows());
-		Assert.Equal("3", Text("textPlayerRank"));
+		Assert.Equal(new[] { "Bob 40", "Alice 20", "Carol 15" }, Rows());
+		Assert.Equal("2", Text("textPlayerRank"));
 		Assert.Null(Find("textPromo"));
 		Assert.Equal("picture of 222", Find("FriendImage").GetComponent<Image>().sprite.name);
 		Assert.Contains("\"user_name\":\"Alice\"", server.Get("all_score_of/111"));
 		Run("click btnPrevious", "click btnNext");
 		Assert.Equal("LEVEL-2", Text("textLevelName"));
 		Assert.Equal(new[] { "Carol 30", "Bob 5", "Alice 0" }, Rows());
+		Assert.Equal("3", Text("textPlayerRank"));
 
 		Run("offline", "click btnPlay", "load FaceBookLedBoard");
-		Assert.Equal(new[] { "Bob 40", "Carol 15", "Alice 0" }, Rows());
+		Assert.Equal(new[] { "Bob 40", "Alice 20", "Carol 15" }, Rows());
 		Run("click btnLogout");
 		Assert.True(Loaded("FacebookTransition"));
 	}
@@ -149,6 +151,11 @@ public class ScoreSyncTests : EngineTest, IClassFixture<ScoreServerFixture>
 	public void AnUpdateReplyOpensTheUpdateDialogInsteadOfTheDownload()
 	{
 		List<string> requests = Serve(request => "update");
+		Run("load Game", "hit tag_coin", "load MainMenuHome", "wait 0.1");
+		Assert.True(Loaded("ElmevoDialogScene"));
+		Assert.Contains("save_new_user_score_for//1 ", requests.Single());
+		Run("load MainMenuHome");
+		requests.Clear();
 		bool called = false;
 		ScoreServerManager.instance.uploadDownloadScoreOnServer(() => called = true);
 		Run("wait 0.1");
