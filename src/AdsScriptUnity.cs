@@ -217,12 +217,12 @@ public class AdsScriptUnity : MonoBehaviour
         // Raises the highest unlocked level by exactly one per finished ad; repeated rewards keep
         // adding one each time.
         DataPreferance.instance.setTillUnlockedTotalLevel(DataPreferance.instance.getTillUnlockedTotalLevel()+1);
-        //toast!!
-        ElmevoToastManager.msgToast = "Congratulations! Level Unlocked!";
-        SceneManager.LoadScene("ElmevoToastScene", LoadSceneMode.Additive);
-
         //refresh scene
         SceneManager.LoadScene(SceneManager.GetActiveScene().buildIndex);
+
+        //toast!! loaded after the single reload, which would otherwise unload it
+        ElmevoToastManager.msgToast = "Congratulations! Level Unlocked!";
+        SceneManager.LoadScene("ElmevoToastScene", LoadSceneMode.Additive);
     }
 
     //unity

@@ -16,6 +16,7 @@ public class ElmevoFacebookLedBoard : MonoBehaviour {
     public Text textPlayerRank, textLevelName;
     public GameObject textPromo;
     private int currentLedboardNum = 1, maxLevel = 9;
+    private Coroutine blinkRoutine;
     #region Awake is called when the script instance is being loaded.--------------------
     void Awake() {
         currentLedboardNum = DataPreferance.currentLevelNumber;
@@ -135,11 +136,10 @@ public class ElmevoFacebookLedBoard : MonoBehaviour {
                 string full_name = ((string)dict["name"]);
                 string[] name_array = full_name.Split(' ');
                 string user_name = name_array[0];
-                // A leading "md", "md." or "mohammad" is replaced by the second word; a one-word
-                // name of that form would index past the end of the array.
-                if (user_name.Trim().ToLower() == "md" 
+                // A leading "md", "md." or "mohammad" is replaced by the second word, when there is one.
+                if (name_array.Length > 1 && (user_name.Trim().ToLower() == "md" 
                     || user_name.Trim().ToLower() == "md." 
-                    || user_name.Trim().ToLower() == "mohammad") { user_name = name_array[1]; }
+                    || user_name.Trim().ToLower() == "mohammad")) { user_name = name_array[1]; }
                 string user_id = (string) dict["id"];
                 //saving user here
                 string my_id_and_name = user_id + "/" + user_name;
@@ -213,9 +213,8 @@ public class ElmevoFacebookLedBoard : MonoBehaviour {
     #endregion
     #region Display score list by level ---------------------------
     public void DisplayScoreListByLevel() {
-        // Old entries are only hidden, not destroyed, so each page change leaves the previous rows
-        // inactive in the container.
-        foreach (Transform child in PanelContainer) { child.gameObject.SetActive(false); }
+        // Old entries are hidden at once and destroyed at the end of the frame.
+        foreach (Transform child in PanelContainer) { child.gameObject.SetActive(false); Destroy(child.gameObject); }
         textLevelName.text = "LEVEL-" + currentLedboardNum ;
        
         List<ScoreServerManager.PlayerData> all_data = new List<ScoreServerManager.PlayerData>();
@@ -235,9 +234,8 @@ public class ElmevoFacebookLedBoard : MonoBehaviour {
             case 8 : all_ranking = all_data.OrderByDescending(x => x.level_8).ToList(); break;
             case 9 : all_ranking = all_data.OrderByDescending(x => x.level_9).ToList(); break;
         }
-        // With two or fewer entries the invite button starts blinking; each page change starts
-        // another endless coroutine on the same button.
-        if(all_ranking.Count <= 2) { StartCoroutine(BlinkTheButton(btnInviteFriends, 1.0f ,0.5f)); }
+        // With two or fewer entries the invite button starts blinking, once for this screen.
+        if(all_ranking.Count <= 2 && blinkRoutine == null) { blinkRoutine = StartCoroutine(BlinkTheButton(btnInviteFriends, 1.0f ,0.5f)); }
         for (int i = 0; i < all_ranking.Count ; i ++) {
             // Set on the player's own row only, so it holds the player's rank.
             if(all_ranking[i].user_fb_id == DataPreferance.instance.getUserFbIdAndName().Split('/')[0]) { textPlayerRank.text = (i+1) + string.Empty ; }
@@ -291,6 +289,7 @@ public class ElmevoFacebookLedBoard : MonoBehaviour {
     #region Show your friend ledboard with latest score who are playing this game
     public void QueryScoreAndDisplayTheList() {
         FB.API("/app/scores", HttpMethod.GET, result => {
+            if (!string.IsNullOrEmpty(result.Error)) { return; }
             // Reads the "data" array of the response, where each entry holds a "user" object and a
             // "score".
             var dict = Json.Deserialize(result.RawResult) as Dictionary<string, object>;

@@ -171,14 +171,16 @@ public class ScoreServerManager : MonoBehaviour
 				myData.level_9 = int.Parse (data ["level_9"].ToString ());
 				playerObject.Add (myData);
 				string saved_user_fb_id = DataPreferance.instance.getUserFbIdAndName ().Split ('/') [0];
-				// The server row replaces the local best scores only when its level 1 score is at
-				// least the local level 1 score. The other levels are not compared.
+				// The server row is taken only when its level 1 score is at least the local level 1
+				// score; each level then keeps the higher of the server and local scores.
 				if (myData.user_fb_id == saved_user_fb_id) {
 					if (getMyBestScoreOfLevel (1) <= myData.level_1) {
 						string all_score = string.Empty;
-						all_score = myData.level_1 + "_" + myData.level_2 + "_" + myData.level_3 + "_" + myData.level_4 + "_"
-						+ myData.level_5 + "_" + myData.level_6 + "_" + myData.level_7 + "_" + myData.level_8 + "_"
-						+ myData.level_9;
+						all_score = Math.Max (myData.level_1, getMyBestScoreOfLevel (1)) + "_" + Math.Max (myData.level_2, getMyBestScoreOfLevel (2)) + "_"
+						+ Math.Max (myData.level_3, getMyBestScoreOfLevel (3)) + "_" + Math.Max (myData.level_4, getMyBestScoreOfLevel (4)) + "_"
+						+ Math.Max (myData.level_5, getMyBestScoreOfLevel (5)) + "_" + Math.Max (myData.level_6, getMyBestScoreOfLevel (6)) + "_"
+						+ Math.Max (myData.level_7, getMyBestScoreOfLevel (7)) + "_" + Math.Max (myData.level_8, getMyBestScoreOfLevel (8)) + "_"
+						+ Math.Max (myData.level_9, getMyBestScoreOfLevel (9));
 						setMyBestScoreAllLevel (all_score);
 						print ("Elmevo93---allScore- " + all_score);
 					}
