@@ -27,7 +27,6 @@ public class ElmevoDialogManager : MonoBehaviour {
 
     //this will be set from others 0=video 1=review 2=update
     public static int desideCode;
-    private static UnityAction et;
 
     private void Awake()
     {

@@ -19,7 +19,6 @@ public class ElmevoFacebookTrans : MonoBehaviour
     public Button btnFBLogin1;
     public Button btnFBLogin2, btnBack;
 
-    static UnityEngine.Events.UnityAction ga;
     // Use this for initialization
     void Awake()
     {
