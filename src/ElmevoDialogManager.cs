@@ -175,7 +175,7 @@ public class ElmevoDialogManager : MonoBehaviour {
 
     }
 
-    public void showDialog(string theQuestion,UnityEngine.Events.UnityAction yesEvent, UnityEngine.Events.UnityAction noEvent)
+    public void showDialog(string theQuestion,UnityAction yesEvent, UnityAction noEvent)
     {
         //clear all listeners
         yesButton.onClick.RemoveAllListeners();

@@ -133,7 +133,7 @@ public class ElmevoFacebookLedBoard : MonoBehaviour {
         FB.API("/me", HttpMethod.GET, result => {
             if (string.IsNullOrEmpty(result.Error)) {
                 var dict = Json.Deserialize(result.RawResult) as Dictionary<string, object>;
-                string full_name = ((string)dict["name"]);
+                string full_name = (string)dict["name"];
                 string[] name_array = full_name.Split(' ');
                 string user_name = name_array[0];
                 // A leading "md", "md." or "mohammad" is replaced by the second word, when there is one.

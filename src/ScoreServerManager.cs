@@ -106,7 +106,7 @@ public class ScoreServerManager : MonoBehaviour
 		print ("Elmevo91---- " + url);
 		WWW webData = new WWW (url);
 		yield return webData;
-		if ((string.IsNullOrEmpty (webData.error))) {
+		if (string.IsNullOrEmpty (webData.error)) {
 			if (!string.IsNullOrEmpty (webData.text)) {
 				statusInt = 3; //= Got the Data
 				print ("Elmevo92---- " + webData.text);
@@ -230,9 +230,9 @@ public class ScoreServerManager : MonoBehaviour
 			bf.Binder = new ScoreFileBinder ();
 			FileStream file = File.Open (Application.persistentDataPath + "/" + file_all_player_score, FileMode.Open);
 			playerObjects = (List<PlayerData>)bf.Deserialize (file);
-			UnityEngine.Debug.Log ("Elmevo72---- " + playerObjects.Count);
+			Debug.Log ("Elmevo72---- " + playerObjects.Count);
 			for (int i = 0; i < playerObjects.Count; i++) {
-				UnityEngine.Debug.Log ("Elmevo73-level1--- " + playerObjects [i].level_1);
+				Debug.Log ("Elmevo73-level1--- " + playerObjects [i].level_1);
 				string saved_user_fb_id = DataPreferance.instance.getUserFbIdAndName ().Split ('/') [0];
 				if (playerObjects [i].user_fb_id == saved_user_fb_id) {
 					switch (levelNum) {
