@@ -217,8 +217,7 @@ public class ElmevoFacebookLedBoard : MonoBehaviour {
         foreach (Transform child in PanelContainer) { child.gameObject.SetActive(false); Destroy(child.gameObject); }
         textLevelName.text = "LEVEL-" + currentLedboardNum ;
        
-        List<ScoreServerManager.PlayerData> all_data = new List<ScoreServerManager.PlayerData>();
-        all_data = ScoreServerManager.instance.getLoadAllPlayerScore();
+        List<ScoreServerManager.PlayerData> all_data = ScoreServerManager.instance.getLoadAllPlayerScore();
 
         List<ScoreServerManager.PlayerData> all_ranking = new List<ScoreServerManager.PlayerData>();
         // The level number picks which score field sorts the list, highest first; a number outside

@@ -175,8 +175,7 @@ public class ScoreServerManager : MonoBehaviour
 				// score; each level then keeps the higher of the server and local scores.
 				if (myData.user_fb_id == saved_user_fb_id) {
 					if (getMyBestScoreOfLevel (1) <= myData.level_1) {
-						string all_score = string.Empty;
-						all_score = Math.Max (myData.level_1, getMyBestScoreOfLevel (1)) + "_" + Math.Max (myData.level_2, getMyBestScoreOfLevel (2)) + "_"
+						string all_score = Math.Max (myData.level_1, getMyBestScoreOfLevel (1)) + "_" + Math.Max (myData.level_2, getMyBestScoreOfLevel (2)) + "_"
 						+ Math.Max (myData.level_3, getMyBestScoreOfLevel (3)) + "_" + Math.Max (myData.level_4, getMyBestScoreOfLevel (4)) + "_"
 						+ Math.Max (myData.level_5, getMyBestScoreOfLevel (5)) + "_" + Math.Max (myData.level_6, getMyBestScoreOfLevel (6)) + "_"
 						+ Math.Max (myData.level_7, getMyBestScoreOfLevel (7)) + "_" + Math.Max (myData.level_8, getMyBestScoreOfLevel (8)) + "_"
