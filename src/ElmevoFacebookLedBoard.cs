@@ -114,8 +114,8 @@ public class ElmevoFacebookLedBoard : MonoBehaviour {
     public bool isSavedFriendsFbIdValid() {
         // String.Split always returns at least one element, even for an empty string, so this
         // check never returns false on its own.
-        string[] my_id_name_Array = DataPreferance.instance.getUserFriendsFbIds().Split('/');
-        if (my_id_name_Array.Length > 0) {
+        string[] friends_id_array = DataPreferance.instance.getUserFriendsFbIds().Split('/');
+        if (friends_id_array.Length > 0) {
             return true;
         } else {
             return false;
