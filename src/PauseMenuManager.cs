@@ -2,7 +2,7 @@ using UnityEngine;
 
 public class PauseMenuManager : MonoBehaviour {
 
-	// _______ Singelton Instance ______________
+	// _______ Singleton Instance ______________
 	public static PauseMenuManager instance = null;
 	public GameObject pauseMenuPanel;
 

@@ -4,7 +4,7 @@ using UnityEngine.UI;
 
 public class ScoreAndCoinManager : MonoBehaviour {
 	
-	// _______ Singelton Instance ______________
+	// _______ Singleton Instance ______________
 	public static ScoreAndCoinManager instance = null;
     // ________ Player's Pref ______________
 	public Text bestScore;

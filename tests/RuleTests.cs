@@ -5,7 +5,7 @@ using System.Runtime.Serialization.Formatters.Binary;
 using UnityEngine;
 using Xunit;
 
-/// <summary>The rules the jobs rest on, through the real classes as the scripts use them.</summary>
+/// <summary>The rules the features rest on, through the real classes as the scripts use them.</summary>
 public class RuleTests : EngineTest
 {
 	static ScoreServerManager Scores { get { return ScoreServerManager.instance; } }

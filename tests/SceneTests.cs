@@ -6,8 +6,8 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>One test a job on the example's scenes, driven as the example drives them, then the error paths.</summary>
-public class JobTests : EngineTest
+/// <summary>One test a feature on the example's scenes, driven as the example drives them, then the error paths.</summary>
+public class SceneTests : EngineTest
 {
 	static Vector2 Velocity() { return Find("player").GetComponent<Rigidbody2D>().velocity; }
 
